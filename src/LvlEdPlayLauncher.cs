@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Start is empty, so attaching this component has no effect.
+/// </summary>
+public class LvlEdPlayLauncher : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+
+
+	}
+
+
+
+
+}
