@@ -1,13 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Values 0 to 3 run Right, Down, Left, Up. Left, Right and Opposite add 1, 3 or 2 modulo 4 to step
-/// through that order.
-/// </summary>
-public enum Direction : byte {
-	Right = 0, Left = 2, Up = 3, Down = 1
-}
-
 public static class DirExt {
 
 	public static Direction Left(this Direction dir) {

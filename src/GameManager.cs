@@ -440,10 +440,10 @@ public class GameManager : MonoBehaviour {
             tryCollectAll();
 
             if (GamePrefs.mode() == GameMode.ARGONAUT) {
-                state = aethyrCount == 3 ? GameState.WON : GameState.DIED_FUEL;
+                state = aethyrCount == 3 ? GameState.WON : GameState.DIED_OUT_OF_FUEL;
             }
             else {
-                state = aethyrCount > 0 ? GameState.WON : GameState.DIED_FUEL;
+                state = aethyrCount > 0 ? GameState.WON : GameState.DIED_OUT_OF_FUEL;
             }
 
             Otis.otis.deathLocation = Otis.otis.Location;
