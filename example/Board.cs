@@ -39,7 +39,11 @@ namespace Example
 					}
 				}
 			}
-			for (int y = 0; y < 7; y++) {
+			XY dead = Otis.otis.deathLocation;
+			if (GameObject.Find("DeathZone(Clone)") && dead.x >= 0 && dead.x < 7 && dead.y >= 0 && dead.y < 7) {
+				cells[dead.x, dead.y] = 'X';
+			}
+			for (int y = 0; y < 7 && GameObject.Find("Otis(Clone)"); y++) {
 				StringBuilder row = new StringBuilder("  ");
 				for (int x = 0; x < 7; x++) {
 					row.Append(cells[x, y]).Append(' ');
@@ -48,6 +52,15 @@ namespace Example
 			}
 			sb.AppendLine(string.Format("time {0}  fuel {1}  score {2}  aethyrs {3}/3  state {4}  mode {5}",
 				gm.currentTime, gm.fuel, gm.score, gm.aethyrCount, gm.state, GamePrefs.mode()));
+			BoardController b = BoardController.BOARD;
+			sb.AppendLine(string.Format("nixies {0}{1}.{2}{3}  tank {4}{5}", Count(b.nixie[3]), Count(b.nixie[2]), Count(b.nixie[1]), Count(b.nixie[0]),
+				Count(b.fuelTank.counter10.gameObject), Count(b.fuelTank.counter1.gameObject)));
+		}
+
+		/// <summary>The digit a nixie or counter animator is set to show.</summary>
+		static int Count(GameObject g)
+		{
+			return g.GetComponent<Animator>().GetInteger("Count");
 		}
 
 		/// <summary>The letter for a piece as it stands at the current time; a blank hides it.</summary>

@@ -86,25 +86,34 @@ namespace Example
 			return float.Parse(s, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>An active object of that name, or whose name starts with it.</summary>
+		/// <summary>
+		/// An active object of that name, or whose name starts with it; NAME#N picks the Nth of them.
+		/// </summary>
 		public static GameObject Find(string name)
 		{
-			GameObject prefix = null;
+			int nth = 1;
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) {
+				name = name.Substring(0, hash);
+			}
+			List<GameObject> exact = new List<GameObject>();
+			List<GameObject> prefix = new List<GameObject>();
 			foreach (GameObject g in Engine.Objects) {
 				if (!g.activeInHierarchy) {
 					continue;
 				}
 				if (g.name == name) {
-					return g;
+					exact.Add(g);
 				}
-				if (prefix == null && g.name.StartsWith(name, StringComparison.Ordinal)) {
-					prefix = g;
+				else if (g.name.StartsWith(name, StringComparison.Ordinal)) {
+					prefix.Add(g);
 				}
 			}
-			if (prefix == null) {
+			List<GameObject> found = exact.Count > 0 ? exact : prefix;
+			if (nth < 1 || nth > found.Count) {
 				throw new ArgumentException("Nothing named " + name + " is on the screen");
 			}
-			return prefix;
+			return found[nth - 1];
 		}
 
 		static void Press(string[] w)
@@ -153,6 +162,7 @@ namespace Example
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine("== " + Engine.ActiveSceneName + " (scene " + Engine.ActiveSceneIndex + ") ==");
 			Board.Describe(sb);
+			MenuScreen.Describe(sb);
 			GameObject canvas = GameObject.Find("Canvas");
 			if (canvas) {
 				List<string> panels = new List<string>();

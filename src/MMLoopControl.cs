@@ -52,6 +52,7 @@ public class MMLoopControl : MonoBehaviour {
 					}
 					buttonAnim.SetBool ("Visible", true);
 					menuPop = true;
+					time = 0;
 				} else if (menuPop) {
 					// Holding the button keeps resetting the idle timer.
 					if (Input.GetMouseButton (0)) {

@@ -177,8 +177,11 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float duration = 1f;
 		public bool loop;
+		[SerializeField]
 		float startLifetime = 5f;
+		[SerializeField]
 		float startSize = 1f;
+		[SerializeField]
 		float velocityLimit = 1f;
 		float age;
 		bool playing;

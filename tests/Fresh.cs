@@ -26,6 +26,7 @@ namespace Tests
 			if (Directory.Exists(DataDir)) {
 				Directory.Delete(DataDir, true);
 			}
+			Directory.CreateDirectory(DataDir);
 			SaveData.data = new PlayerData();
 			foreach (string f in new[] { "mVol", "sVol" }) {
 				typeof(GamePrefs).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1.0f);
