@@ -120,7 +120,7 @@ namespace Example
 				return ((Tray)e).HasTray ? 'R' : 'r';
 			}
 			if (e is Refueler) {
-				return ((Refueler)e).IsReady ? 'U' : 'u';
+				return ((Refueler)e).IsReady && GameManager.Timecrunch.IsPoweredOn ? 'U' : 'u';
 			}
 			return '?';
 		}

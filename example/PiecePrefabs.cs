@@ -36,10 +36,10 @@ namespace Example
 				Kit.Sounds(g, "electricbar", "Discharge", "Power");
 				return g;
 			});
-			Engine.RegisterPrefab("GenFuel", () => Generator("GenFuel", "genfuel-fill"));
-			Engine.RegisterPrefab("GenPower", () => Generator("GenPower", "genpower-on"));
+			Engine.RegisterPrefab("GenFuel", () => OwnClipPiece("GenFuel", "genfuel-fill"));
+			Engine.RegisterPrefab("GenPower", () => OwnClipPiece("GenPower", "genpower-on"));
 			Engine.RegisterPrefab("Sled", () => Kit.Obj("Sled", null, 0, 0, typeof(SpriteRenderer)));
-			Engine.RegisterPrefab("Tray", () => Generator("Tray", "tray-slide"));
+			Engine.RegisterPrefab("Tray", () => OwnClipPiece("Tray", "tray-slide"));
 			Engine.RegisterPrefab("Refueler", Refueler);
 		}
 
@@ -131,8 +131,8 @@ namespace Example
 			return g;
 		}
 
-		/// <summary>A piece whose script plays only its source's own clip (generators, tray).</summary>
-		static GameObject Generator(string name, string clip)
+		/// <summary>A piece whose script plays only its source's own clip (the generators, the tray).</summary>
+		static GameObject OwnClipPiece(string name, string clip)
 		{
 			GameObject g = Piece(name, 3);
 			Kit.Sounds(g, name.ToLowerInvariant());

@@ -8,19 +8,19 @@ namespace Tests
 	/// A level built in memory on the example's game scene: entities placed before the level
 	/// begins, three aethyrs out of the way on the bottom row.
 	/// </summary>
-	sealed class Lab
+	sealed class PieceLab
 	{
 		static readonly FieldInfo BoardState = typeof(BoardController).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		public readonly Example.Host Host;
 		public readonly Level Level;
 
-		public Lab(int x, int y, Direction facing, int fuel = 40)
+		public PieceLab(int x, int y, Direction facing, int fuel = 40)
 		{
 			Host = Fresh.Host();
 			GamePrefs.showHelp(false);
 			Level = ScriptableObject.CreateInstance<Level>();
-			Level.name = "Lab";
+			Level.name = "PieceLab";
 			Level.startingFuel = fuel;
 			Otis otis = Add<Otis>(x, y, "Otis");
 			otis.direction = facing;
@@ -43,7 +43,7 @@ namespace Tests
 		public static GameManager GM { get { return GameManager.Timecrunch; } }
 
 		/// <summary>Loads the game scene on this level and waits for Otis to arrive.</summary>
-		public Lab Begin()
+		public PieceLab Begin()
 		{
 			GM.SetLevel(Level);
 			Host.Do("scene 1");
@@ -76,13 +76,18 @@ namespace Tests
 			return screen + "\n" + Host.Screen();
 		}
 
-		/// <summary>Moves as the game's state machine takes them, without animation; returns the resulting state.</summary>
+		/// <summary>
+		/// Moves as the game's state machine takes them, without animation, each judged as the board
+		/// judges it; stops at the first that ends the game and returns the state.
+		/// </summary>
 		public static GameState Go(string moves)
 		{
 			foreach (char c in moves) {
 				GM.handleMove(c == 'f' ? GameManager.MOVE_FORWARD : c == 'l' ? GameManager.MOVE_LEFT : GameManager.MOVE_RIGHT);
+				if (!GM.updateGameState()) {
+					break;
+				}
 			}
-			GM.updateGameState();
 			Assert.Empty(Engine.Errors);
 			return GM.state;
 		}
@@ -98,14 +103,14 @@ namespace Tests
 		[Fact]
 		public void PushingABlockSlidesItOneCellWithAPushSound()
 		{
-			Lab lab = new Lab(1, 1, Direction.RIGHT);
+			PieceLab lab = new PieceLab(1, 1, Direction.RIGHT);
 			PushBlock block = lab.Add<PushBlock>(2, 1, "PushBlock");
 			lab.Begin();
 
 			string screen = lab.Play("f");
 
-			Assert.Equal(Lab.At(3, 1), block.Location);
-			Assert.Equal(Lab.At(2, 1), Otis.otis.Location);
+			Assert.Equal(PieceLab.At(3, 1), block.Location);
+			Assert.Equal(PieceLab.At(2, 1), Otis.otis.Location);
 			Assert.Contains("  . . > P . . .", screen);
 			Assert.Matches("sounds: .*pushblock-push[123]", screen);
 		}
@@ -113,7 +118,7 @@ namespace Tests
 		[Fact]
 		public void ABlockFillsAPitOthersCrossOrFallIn()
 		{
-			Lab lab = new Lab(0, 1, Direction.RIGHT);
+			PieceLab lab = new PieceLab(0, 1, Direction.RIGHT);
 			PushBlock filler = lab.Add<PushBlock>(1, 1, "PushBlock");
 			Pit pit = lab.Add<Pit>(2, 1, "Pit");
 			PushBlock second = lab.Add<PushBlock>(2, 2, "PushBlock");
@@ -122,56 +127,56 @@ namespace Tests
 			lab.Begin();
 
 			Assert.True(pit.killsOtisAt(pit.Location));
-			Assert.Equal(GameState.OK, Lab.Go("f"));
+			Assert.Equal(GameState.OK, PieceLab.Go("f"));
 			Assert.True(filler.InPit);
-			Assert.True(pit.filled(Lab.GM.currentTime));
+			Assert.True(pit.filled(PieceLab.GM.currentTime));
 
 			// Otis walks over the filled pit, then pushes a second block onto it, where it stays.
-			Assert.Equal(GameState.OK, Lab.Go("ff"));
-			Assert.Equal(GameState.OK, Lab.Go("rffrfrf"));
-			Assert.Equal(Lab.At(2, 1), second.Location);
+			Assert.Equal(GameState.OK, PieceLab.Go("ff"));
+			Assert.Equal(GameState.OK, PieceLab.Go("rffrfrf"));
+			Assert.Equal(PieceLab.At(2, 1), second.Location);
 			Assert.True(second.IsActive);
 			Assert.True(filler.InPit);
 
 			// A coal cart does not fill a pit: it falls in, and the open pit kills.
-			Assert.Equal(GameState.OK, Lab.Go("lfflffl"));
-			Assert.Equal(Lab.At(0, 4), Otis.otis.Location);
-			Assert.Equal(GameState.OK, Lab.Go("f"));
+			Assert.Equal(GameState.OK, PieceLab.Go("lfflffl"));
+			Assert.Equal(PieceLab.At(0, 4), Otis.otis.Location);
+			Assert.Equal(GameState.OK, PieceLab.Go("f"));
 			Assert.False(cart.IsActive);
-			Assert.False(open.filled(Lab.GM.currentTime));
-			Assert.Equal(GameState.DIED_TRAP_PIT, Lab.Go("f"));
+			Assert.False(open.filled(PieceLab.GM.currentTime));
+			Assert.Equal(GameState.DIED_TRAP_PIT, PieceLab.Go("f"));
 		}
 
 		[Fact]
 		public void TwoPushablesMeetingOnACellMergeAndStopThere()
 		{
-			Lab lab = new Lab(1, 1, Direction.RIGHT);
+			PieceLab lab = new PieceLab(1, 1, Direction.RIGHT);
 			PushBlock a = lab.Add<PushBlock>(2, 1, "PushBlock");
 			PushBlock b = lab.Add<PushBlock>(3, 2, "PushBlock");
 			lab.Begin();
 
 			// a goes to (3,1) at turn 1; back at turn 0, b is pushed to the same cell.
-			Lab.Go("frfflfl");
-			Assert.Equal(Lab.At(3, 3), Otis.otis.Location);
-			Lab.GM.timeTravel(0);
-			Assert.Equal(GameState.OK, Lab.Go("f"));
+			PieceLab.Go("frfflfl");
+			Assert.Equal(PieceLab.At(3, 3), Otis.otis.Location);
+			PieceLab.GM.timeTravel(0);
+			Assert.Equal(GameState.OK, PieceLab.Go("f"));
 			Assert.True(a.Merged);
 			Assert.True(b.Merged);
-			Assert.Equal(Lab.At(3, 1), b.Location);
-			Lab.GM.OnOtisAnimationEnd();
+			Assert.Equal(PieceLab.At(3, 1), b.Location);
+			PieceLab.GM.OnOtisAnimationEnd();
 			Assert.Contains("pushblock-merge", Engine.Sounds);
 			Assert.Contains("M", lab.Host.Screen());
 
 			// A merged pair neither moves nor lets Otis through.
-			Lab.Go("f");
-			Assert.Equal(Lab.At(3, 2), Otis.otis.Location);
-			Assert.Equal(Lab.At(3, 1), a.Location);
+			PieceLab.Go("f");
+			Assert.Equal(PieceLab.At(3, 2), Otis.otis.Location);
+			Assert.Equal(PieceLab.At(3, 1), a.Location);
 		}
 
 		[Fact]
 		public void ARunningGrinderShredsGroundedPiecesButNotFloatingTeslas()
 		{
-			Lab lab = new Lab(0, 1, Direction.RIGHT);
+			PieceLab lab = new PieceLab(0, 1, Direction.RIGHT);
 			PushBlock block = lab.Add<PushBlock>(1, 1, "PushBlock");
 			Grinder grinder = lab.Add<Grinder>(2, 1, "Grinder");
 			Tesla tesla = lab.Add<Tesla>(2, 2, "Tesla");
@@ -181,18 +186,18 @@ namespace Tests
 			Assert.False(block.IsActive);
 			Assert.Contains("grinder-grind", screen);
 
-			Assert.Equal(GameState.OK, Lab.Go("rfflflf"));
-			Assert.Equal(Lab.At(2, 1), tesla.Location);
+			Assert.Equal(GameState.OK, PieceLab.Go("rfflflf"));
+			Assert.Equal(PieceLab.At(2, 1), tesla.Location);
 			Assert.True(tesla.IsActive);
 			Assert.True(grinder.killsOtisAt(grinder.Location));
-			Assert.Equal(GameState.DIED_TRAP_GRIND, Lab.Go("f"));
-			Assert.Equal(Lab.At(2, 0), tesla.Location);
+			Assert.Equal(GameState.DIED_TRAP_GRIND, PieceLab.Go("f"));
+			Assert.Equal(PieceLab.At(2, 0), tesla.Location);
 		}
 
 		[Fact]
 		public void ATimedSteamTrapFiresTwoTurnsInSixAndDestroysWhatSitsOnIt()
 		{
-			Lab lab = new Lab(1, 0, Direction.RIGHT);
+			PieceLab lab = new PieceLab(1, 0, Direction.RIGHT);
 			PushBlock block = lab.Add<PushBlock>(2, 0, "PushBlock");
 			SteamTrap trap = lab.Add<SteamTrap>(3, 0, "SteamTrap");
 			lab.Begin();
@@ -203,16 +208,16 @@ namespace Tests
 			string firing = "";
 			for (int i = 0; i < 6; i++) {
 				firing += trap.killsOtisAt(trap.Location) ? "S" : ".";
-				Lab.Go("l");
+				PieceLab.Go("l");
 			}
 			Assert.Equal("SS....", firing);
-			Assert.Equal(GameState.DIED_TRAP_STEAM, Lab.Go("llllllf"));
+			Assert.Equal(GameState.DIED_TRAP_STEAM, PieceLab.Go("llllllf"));
 		}
 
 		[Fact]
 		public void TriggeredTrapsAndBarsFollowTheirPlatesPressedByAnyOtis()
 		{
-			Lab lab = new Lab(0, 0, Direction.RIGHT);
+			PieceLab lab = new PieceLab(0, 0, Direction.RIGHT);
 			PressurePlate plate = lab.Add<PressurePlate>(1, 0, "PressurePlate");
 			SteamTrap trap = lab.Add<SteamTrap>(6, 0, "SteamTrap");
 			trap.trapMode = TrapMode.TRIGGERED;
@@ -224,18 +229,18 @@ namespace Tests
 
 			Assert.False(trap.killsOtisAt(trap.Location));
 			Assert.True(bar.IsOn);
-			Lab.Go("f");
+			PieceLab.Go("f");
 			Assert.True(plate.IsPressed);
 			Assert.True(trap.killsOtisAt(trap.Location));
 			Assert.False(bar.IsOn);
-			Lab.Go("f");
+			PieceLab.Go("f");
 			Assert.False(trap.killsOtisAt(trap.Location));
 			Assert.True(bar.IsOn);
 
 			// Back at turn 0, Otis's past self steps onto the plate again while he stands beside it.
-			Lab.GM.timeTravel(0);
-			Assert.Equal(GameState.OK, Lab.Go("l"));
-			Assert.Equal(Lab.At(2, 0), Otis.otis.Location);
+			PieceLab.GM.timeTravel(0);
+			Assert.Equal(GameState.OK, PieceLab.Go("l"));
+			Assert.Equal(PieceLab.At(2, 0), Otis.otis.Location);
 			Assert.True(plate.IsPressed);
 			Assert.True(trap.killsOtisAt(trap.Location));
 			Assert.False(bar.IsOn);
@@ -244,7 +249,7 @@ namespace Tests
 		[Fact]
 		public void ACoalCartMovesOnlyAlongItsAxisAndFuelsAColdGenerator()
 		{
-			Lab lab = new Lab(2, 0, Direction.DOWN);
+			PieceLab lab = new PieceLab(2, 0, Direction.DOWN);
 			CoalCart cart = lab.Add<CoalCart>(2, 1, "CoalCart");
 			GenFuel gen = lab.Add<GenFuel>(4, 1, "GenFuel");
 			gen.fueled = false;
@@ -254,20 +259,20 @@ namespace Tests
 			Refueler refueler = lab.Add<Refueler>(0, 3, "Refueler");
 			lab.Begin();
 
-			Lab.Go("f");
-			Assert.Equal(Lab.At(2, 0), Otis.otis.Location);
-			Assert.Equal(Lab.At(2, 1), cart.Location);
-			Lab.Go("rflflf");
-			Assert.Equal(Lab.At(3, 1), cart.Location);
-			Assert.False(Lab.GM.IsPoweredOn);
+			PieceLab.Go("f");
+			Assert.Equal(PieceLab.At(2, 0), Otis.otis.Location);
+			Assert.Equal(PieceLab.At(2, 1), cart.Location);
+			PieceLab.Go("rflflf");
+			Assert.Equal(PieceLab.At(3, 1), cart.Location);
+			Assert.False(PieceLab.GM.IsPoweredOn);
 			Assert.False(bar.IsOn);
 			Assert.False(grinder.killsOtisAt(grinder.Location));
 
 			string screen = lab.Play("f");
-			Assert.Equal(Lab.At(2, 1), Otis.otis.Location);
+			Assert.Equal(PieceLab.At(2, 1), Otis.otis.Location);
 			Assert.True(cart.IsEmpty);
 			Assert.True(gen.IsFueled);
-			Assert.True(Lab.GM.IsPoweredOn);
+			Assert.True(PieceLab.GM.IsPoweredOn);
 			Assert.True(bar.IsOn);
 			Assert.True(grinder.killsOtisAt(grinder.Location));
 			Assert.True(refueler.Piece.GetComponent<Animator>().GetBool("On"));
@@ -276,13 +281,13 @@ namespace Tests
 			Assert.Contains("electricbar-Power", screen);
 
 			// The charged bar kills on the cells around it.
-			Assert.Equal(GameState.DIED_TRAP_SHOCK, Lab.Go("rfflff"));
+			Assert.Equal(GameState.DIED_TRAP_SHOCK, PieceLab.Go("rfflff"));
 		}
 
 		[Fact]
 		public void ATeslaGroundsABarAndFloatsAgainOnAChargedPlate()
 		{
-			Lab lab = new Lab(0, 2, Direction.RIGHT);
+			PieceLab lab = new PieceLab(0, 2, Direction.RIGHT);
 			Tesla tesla = lab.Add<Tesla>(1, 2, "Tesla");
 			ChargePlate charge = lab.Add<ChargePlate>(2, 2, "ChargePlate");
 			charge.triggers.Add(new TriggerPoint { plate = lab.Add<PressurePlate>(0, 3, "PressurePlate") });
@@ -290,8 +295,8 @@ namespace Tests
 			lab.Begin();
 
 			Assert.True(bar.IsOn);
-			Assert.True(bar.killsOtisAt(Lab.At(2, 2)) && bar.killsOtisAt(Lab.At(4, 4)) && bar.killsOtisAt(Lab.At(3, 3)));
-			Assert.False(bar.killsOtisAt(Lab.At(1, 2)));
+			Assert.True(bar.killsOtisAt(PieceLab.At(2, 2)) && bar.killsOtisAt(PieceLab.At(4, 4)) && bar.killsOtisAt(PieceLab.At(3, 3)));
+			Assert.False(bar.killsOtisAt(PieceLab.At(1, 2)));
 
 			// Pushed beside the bar, the Tesla takes its charge and drops to the ground.
 			string screen = lab.Play("f");
@@ -299,21 +304,21 @@ namespace Tests
 			Assert.False(tesla.IsFloating);
 			Assert.Contains("electricbar-Discharge", screen);
 			Assert.Contains("tesla-Discharge", screen);
-			Assert.Equal(GameState.OK, Lab.Go("f"));
-			Assert.Equal(Lab.At(1, 2), Otis.otis.Location);
+			Assert.Equal(GameState.OK, PieceLab.Go("f"));
+			Assert.Equal(PieceLab.At(1, 2), Otis.otis.Location);
 
 			// Otis on the charge plate's trigger plate lifts it again; then it can be pushed.
-			Lab.Go("rfrf");
+			PieceLab.Go("rfrf");
 			Assert.True(tesla.IsFloating);
-			Assert.Equal(GameState.OK, Lab.Go("rfrff"));
-			Assert.Equal(Lab.At(3, 2), tesla.Location);
+			Assert.Equal(GameState.OK, PieceLab.Go("rfrff"));
+			Assert.Equal(PieceLab.At(3, 2), tesla.Location);
 			Assert.False(bar.IsOn);
 		}
 
 		[Fact]
 		public void TrayEndsPairUpAndCarryOtisPastTheFarEnd()
 		{
-			Lab lab = new Lab(1, 1, Direction.RIGHT);
+			PieceLab lab = new PieceLab(1, 1, Direction.RIGHT);
 			Tray near = lab.Add<Tray>(2, 1, "Tray");
 			Tray far = lab.Add<Tray>(5, 1, "Tray");
 			far.direction = Direction.LEFT;
@@ -326,34 +331,40 @@ namespace Tests
 			Assert.False(far.HasTray);
 
 			string screen = lab.Play("f");
-			Assert.Equal(GameState.OK, Lab.GM.state);
-			Assert.Equal(Lab.At(6, 1), Otis.otis.Location);
+			Assert.Equal(GameState.OK, PieceLab.GM.state);
+			Assert.Equal(PieceLab.At(6, 1), Otis.otis.Location);
 			Assert.False(near.HasTray);
 			Assert.True(far.HasTray);
 			Assert.Contains("tray-slide", screen);
 			Assert.Equal(far.Piece.transform.position, Example.Host.Find("Sled").transform.position);
+
+			// Back before the ride, the sled is at the near end again.
+			PieceLab.GM.timeTravel(0);
+			Assert.True(near.HasTray);
+			Assert.Equal(near.Piece.transform.position, Example.Host.Find("Sled").transform.position);
 		}
 
 		[Fact]
 		public void AReadyRefuelerRefuelsThenCoolsDown()
 		{
-			Lab lab = new Lab(1, 1, Direction.RIGHT, 10);
+			PieceLab lab = new PieceLab(1, 1, Direction.RIGHT, 10);
 			Refueler refueler = lab.Add<Refueler>(2, 0, "Refueler");
 			lab.Begin();
 
 			string screen = lab.Play("f");
-			Assert.Equal(34, Lab.GM.fuel);
+			Assert.Equal(34, PieceLab.GM.fuel);
 			Assert.False(refueler.IsReady);
 			Assert.Contains("refueler-start", screen);
 
 			// Three turns later it is still cooling, so walking back beside it is a plain step.
-			Lab.Go("fllf");
+			PieceLab.Go("fllf");
 			Assert.Equal(Otis.MoveState.Forward, Otis.otis.LatestState);
-			Assert.Equal(30, Lab.GM.fuel);
+			Assert.Equal(30, PieceLab.GM.fuel);
 			Assert.True(refueler.IsReady);
-			Lab.Go("llfll");
+			Assert.Contains("refueler-ready", lab.Play("l"));
+			PieceLab.Go("lfll");
 			lab.Play("f");
-			Assert.Equal(49, Lab.GM.fuel);
+			Assert.Equal(49, PieceLab.GM.fuel);
 		}
 	}
 }
