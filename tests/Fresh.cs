@@ -20,6 +20,11 @@ namespace Tests
 			Environment.SetEnvironmentVariable(Application.DataPathVariable, DataDir);
 		}
 
+		/// <summary>The game's save file, where SaveData keeps it.</summary>
+		public static string SaveFile {
+			get { return (string)typeof(SaveData).GetField("path", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
+		}
+
 		/// <summary>Clears the save file, the preferences and the game's cached copies of both.</summary>
 		public static void Start()
 		{

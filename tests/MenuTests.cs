@@ -169,7 +169,7 @@ namespace Tests
 		{
 			Fresh.Start();
 			Directory.CreateDirectory(Fresh.DataDir);
-			File.WriteAllText(Path.Combine(Fresh.DataDir, "timecrunch.dat"), "{\"level\":1,\"stage\":\"Stage1\",\"levels\":"
+			File.WriteAllText(Fresh.SaveFile, "{\"level\":1,\"stage\":\"Stage1\",\"levels\":"
 				+ "[{\"level\":\"" + Resources.Load<Stage>("Stage1").levels[1].name + "\",\"wonArgo\":true,\"maxAethyrs\":2,\"highscore\":420}]}");
 			Host host = new Host();
 			host.Do("click LevelsButton");

@@ -10,7 +10,7 @@ namespace Tests
 	/// <summary>What persists between runs (SaveData, GamePrefs) and the level data it points at.</summary>
 	public class SaveTests
 	{
-		static string SaveFile { get { return Path.Combine(Application.persistentDataPath, "timecrunch.dat"); } }
+		static string SaveFile { get { return Fresh.SaveFile; } }
 
 		static Stage Stage(int n)
 		{
