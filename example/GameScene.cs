@@ -154,21 +154,7 @@ namespace Example
 		/// <summary>Help, a pieces list, the startup-help toggle, the link and close.</summary>
 		static GameObject AboutPrefab()
 		{
-			GameObject g = Kit.Ui("About", null, Screen.width / 2f, Screen.height / 2f, 1000, 1600, typeof(AboutController));
-			AboutController a = g.GetComponent<AboutController>();
-			a.helpScroll = Kit.Ui("HelpScroll", g.transform, 0, 200, 900, 1000, typeof(ScrollRect));
-			Kit.Label("HelpPage", a.helpScroll.transform, 0, 0, "Help: turn, walk, and travel in time to collect the aethyrs in order");
-			a.pieceScroll = Kit.Ui("PieceScroll", g.transform, 0, 200, 900, 1000, typeof(ScrollRect));
-			Kit.Label("PiecePage", a.pieceScroll.transform, 0, 0, "Pieces: blocks, push blocks, carts, pits, plates, traps, generators, trays, refuelers");
-			a.pieceScroll.SetActive(false);
-			Toggle help = Kit.Ui("HelpPagesToggle", g.transform, -250, 750, 300, 80, typeof(Toggle)).GetComponent<Toggle>();
-			help.isOn = true;
-			Kit.Wire(help.onValueChanged, a, "OnToggleHelp");
-			a.showHelpStart = Kit.Ui("StartupHelpToggle", g.transform, 250, 750, 300, 80, typeof(Toggle)).GetComponent<Toggle>();
-			Kit.Wire(a.showHelpStart.onValueChanged, a, "OnToggleStartupHelp");
-			Kit.Button("AboutCloseButton", g.transform, 0, -700, a, "OnClose");
-			Kit.Button("LinkButton", g.transform, 0, -550, a, "GotoVelvavo");
-			return g;
+			return Scenes.AboutPanel(null, "HelpPagesToggle", "AboutCloseButton");
 		}
 
 		/// <summary>First-start help: the board gives its two buttons their listeners by name.</summary>
@@ -347,7 +333,8 @@ namespace Example
 			caption.menu = anim;
 			p.confirmCheck = confirm;
 
-			p.optionsPanel = OptionsPanel(canvas, cx, cy);
+			p.optionsPanel = Scenes.OptionsPanel(canvas, cx, cy, "OptionsPanel", "OptionsCloseButton");
+			p.optionsPanel.SetActive(false);
 			g.SetActive(false);
 			return g;
 		}
@@ -357,34 +344,6 @@ namespace Example
 			Button b = Kit.Button(name, parent, 0, y, p, method);
 			Kit.Animate(b.gameObject, Kit.Controller());
 			return b.gameObject;
-		}
-
-		/// <summary>OptionsController over the game: volumes with gears, the mode control, close.</summary>
-		static GameObject OptionsPanel(Transform canvas, float cx, float cy)
-		{
-			GameObject g = Kit.Ui("OptionsPanel", canvas, cx, cy, 1000, 1600, typeof(AudioSource), typeof(OptionsController));
-			g.GetComponent<AudioSource>().clip = Kit.Clip("options-sample");
-			Kit.Sounds(g, "options", "mode", "buttonDown", "buttonUp");
-			OptionsController o = g.GetComponent<OptionsController>();
-			o.musicVolume = Volume("MusicSlider", g.transform, 400, out o.bottomGearMusic, out o.topGearMusic);
-			Kit.Wire(o.musicVolume.onValueChanged, o, "OnMusicVolumeChanged");
-			o.soundVolume = Volume("SoundSlider", g.transform, 100, out o.bottomGearFx, out o.topGearFx);
-			Kit.Wire(o.soundVolume.onValueChanged, o, "OnFxVolumeChanged");
-			GameObject mode = Kit.Ui("ModeControl", g.transform, 0, -250, 600, 120);
-			Kit.Animate(mode);
-			o.modeControl = (RectTransform)mode.transform;
-			o.resume = Kit.Button("OptionsCloseButton", g.transform, 0, -600, o, "OnCloseClicked");
-			g.SetActive(false);
-			return g;
-		}
-
-		static Slider Volume(string name, Transform parent, float y, out GameObject bottomGear, out GameObject topGear)
-		{
-			Slider s = Kit.Ui(name, parent, 0, y, 600, 60, typeof(Slider)).GetComponent<Slider>();
-			s.handleRect = (RectTransform)Kit.Ui("Handle", s.transform, -300, 0, 60, 60, typeof(Image)).transform;
-			bottomGear = Kit.Ui(name + "GearBottom", parent, -300, y + 80, 80, 80, typeof(Image));
-			topGear = Kit.Ui(name + "GearTop", parent, -300, y + 150, 60, 60, typeof(Image));
-			return s;
 		}
 	}
 }

@@ -41,8 +41,13 @@ namespace Example
 		/// <summary>OptionsController: two sliders with their gears, the mode control, the resume button.</summary>
 		static void Options(bool tablet)
 		{
-			Transform canvas = Common();
-			GameObject g = Kit.Ui("Options", canvas, Screen.width / 2f, Screen.height / 2f, 1000, 1600, typeof(AudioSource), typeof(OptionsController));
+			OptionsPanel(Common(), Screen.width / 2f, Screen.height / 2f, "Options", "ResumeButton");
+		}
+
+		/// <summary>The options panel, as its own scene or over the game (behind the pause menu).</summary>
+		internal static GameObject OptionsPanel(Transform canvas, float x, float y, string name, string closeName)
+		{
+			GameObject g = Kit.Ui(name, canvas, x, y, 1000, 1600, typeof(AudioSource), typeof(OptionsController));
 			g.GetComponent<AudioSource>().clip = Kit.Clip("options-sample");
 			Kit.Sounds(g, "options", "mode", "buttonDown", "buttonUp");
 			OptionsController o = g.GetComponent<OptionsController>();
@@ -53,7 +58,8 @@ namespace Example
 			GameObject mode = Kit.Ui("ModeControl", g.transform, 0, -250, 600, 120);
 			Kit.Animate(mode);
 			o.modeControl = (RectTransform)mode.transform;
-			o.resume = Kit.Button("ResumeButton", g.transform, 0, -600, o, "OnCloseClicked");
+			o.resume = Kit.Button(closeName, g.transform, 0, -600, o, "OnCloseClicked");
+			return g;
 		}
 
 		/// <summary>A 0..1 slider with its handle at the value, and two gears just above the handle.</summary>
@@ -109,19 +115,27 @@ namespace Example
 		/// <summary>AboutController: help and pieces pages, the toggles, close and the link.</summary>
 		static void About(bool tablet)
 		{
-			Transform canvas = Common();
+			AboutPanel(Common(), "HelpToggle", "CloseButton");
+		}
+
+		/// <summary>The about page, as its own scene or as an overlay in the game.</summary>
+		internal static GameObject AboutPanel(Transform canvas, string helpToggleName, string closeName)
+		{
 			GameObject g = Kit.Ui("About", canvas, Screen.width / 2f, Screen.height / 2f, 1000, 1600, typeof(AboutController));
 			AboutController a = g.GetComponent<AboutController>();
 			a.helpScroll = Kit.Ui("HelpScroll", g.transform, 0, 200, 900, 1000, typeof(ScrollRect));
+			Kit.Label("HelpPage", a.helpScroll.transform, 0, 0, "Help: turn, walk, and travel in time to collect the aethyrs in order");
 			a.pieceScroll = Kit.Ui("PieceScroll", g.transform, 0, 200, 900, 1000, typeof(ScrollRect));
+			Kit.Label("PiecePage", a.pieceScroll.transform, 0, 0, "Pieces: blocks, push blocks, carts, pits, plates, traps, generators, trays, refuelers");
 			a.pieceScroll.SetActive(false);
-			Toggle help = Kit.Ui("HelpToggle", g.transform, -250, 750, 300, 80, typeof(Toggle)).GetComponent<Toggle>();
+			Toggle help = Kit.Ui(helpToggleName, g.transform, -250, 750, 300, 80, typeof(Toggle)).GetComponent<Toggle>();
 			help.isOn = true;
 			Kit.Wire(help.onValueChanged, a, "OnToggleHelp");
 			a.showHelpStart = Kit.Ui("StartupHelpToggle", g.transform, 250, 750, 300, 80, typeof(Toggle)).GetComponent<Toggle>();
 			Kit.Wire(a.showHelpStart.onValueChanged, a, "OnToggleStartupHelp");
-			Kit.Button("CloseButton", g.transform, 0, -700, a, "OnClose");
+			Kit.Button(closeName, g.transform, 0, -700, a, "OnClose");
 			Kit.Button("LinkButton", g.transform, 0, -550, a, "GotoVelvavo");
+			return g;
 		}
 
 		/// <summary>The counter (testCounter) and the dial (ArrowController), which no game screen holds.</summary>
