@@ -186,11 +186,6 @@ namespace UnityEngine
 			triggers.Remove(name);
 		}
 
-		public bool GetTrigger(string name)
-		{
-			return triggers.Contains(name);
-		}
-
 		public void SetBool(string name, bool value)
 		{
 			bools[name] = value;

@@ -27,7 +27,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
 		float position;
 		float oneShot;
 		bool playing;

@@ -118,13 +118,9 @@ namespace UnityEngine
 			pressTarget = null;
 		}
 
-		public static void HostMove(Vector2 position) { mousePosition = position; }
-
 		public static void HostKey(string name, bool value) { keys[name] = value; }
 
 		public static void HostAxis(string name, float value) { axes[name] = value; }
-
-		internal static bool Pressing(GameObject g) { return held && pressTarget == g; }
 
 		internal static void Dispatch()
 		{
