@@ -25,7 +25,12 @@ namespace Example
 				if (line == "quit") {
 					break;
 				}
-				Console.WriteLine(host.Do(line));
+				try {
+					Console.WriteLine(host.Do(line));
+				}
+				catch (ArgumentException e) {
+					Console.WriteLine("? " + e.Message);
+				}
 			}
 			return 0;
 		}

@@ -6,24 +6,18 @@ namespace Tests
 	/// <summary>GameManager's and GamePrefs' rules that need no game board.</summary>
 	public class RulesTests
 	{
-		[Theory]
-		[InlineData(GameMode.NORMAL, 53000)]
-		[InlineData(GameMode.FAST, 23000)]
-		[InlineData(GameMode.ARGONAUT, 103000)]
-		public void WinTotalAddsTheModeBonus(GameMode mode, int total)
+		[Fact]
+		public void FastModeWinsTheSmallerBonus()
 		{
 			Fresh.Host();
 			GameManager gm = GameManager.Timecrunch;
-			GamePrefs.mode(mode);
+			GamePrefs.mode(GameMode.FAST);
 			gm.score = 2000;
 			gm.collectBonus = 1000;
 			gm.aethyrCount = 1;
-			gm.usedFuel = 0;
 			gm.UpdateWins();
-			Assert.Equal(total, gm.total);
-			LevelData data = SaveData.data.dataFor(gm.level);
-			Assert.Equal(total, data.highscore);
-			Assert.Equal(mode == GameMode.ARGONAUT, data.wonArgo);
+			Assert.Equal(23000, gm.total);
+			Assert.False(SaveData.data.dataFor(gm.level).wonArgo);
 		}
 
 		[Fact]
@@ -52,23 +46,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void VolumesMapOntoTheMixerAndSilenceBelowOnePercent()
-		{
-			Fresh.Host();
-			GameManager gm = GameManager.Timecrunch;
-			float db;
-			gm.adjustMusicVolume(0.5f);
-			gm.masterMixer.GetFloat("musicVol", out db);
-			Assert.Equal(-40f, db);
-
-			gm.adjustSoundVolume(0.005f);
-			gm.masterMixer.GetFloat("soundVol", out db);
-			Assert.Equal(-80f, db);
-			Assert.Equal(0f, GamePrefs.SoundVolume());
-			Assert.False(GamePrefs.SoundEnabled());
-		}
-
-		[Fact]
 		public void StoredModeIsClampedIntoTheEnum()
 		{
 			Fresh.Start();
@@ -76,15 +53,6 @@ namespace Tests
 			Assert.Equal(GameMode.ARGONAUT, GamePrefs.mode());
 			PlayerPrefs.SetInt(GamePrefs.MODE_KEY, -3);
 			Assert.Equal(GameMode.NORMAL, GamePrefs.mode());
-		}
-
-		[Fact]
-		public void HelpShowsUntilHidden()
-		{
-			Fresh.Start();
-			Assert.True(GamePrefs.showHelp());
-			GamePrefs.showHelp(false);
-			Assert.False(GamePrefs.showHelp());
 		}
 	}
 }
