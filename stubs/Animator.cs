@@ -1,7 +1,7 @@
 // Stand-in for the engine's Animator and animation controller assets: a plain state machine. The
 // default state "Idle" loops; SetTrigger enters the state configured for the trigger, else a state of
 // that name, else ("Reset") the default state; a state lasts 1 s / speed unless configured, then goes
-// to its next state and may send an animation event. Parameters are stored and read back.
+// to its next state and may send an animation event. Bool, int and float parameters are stored and read back.
 using System;
 using System.Collections.Generic;
 
@@ -81,7 +81,6 @@ namespace UnityEngine
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		readonly HashSet<string> triggers = new HashSet<string>();
 		string state;
 		float normalizedTime;
 
@@ -173,17 +172,14 @@ namespace UnityEngine
 			if (to == null && name == "Reset") {
 				to = DefaultState;
 			}
-			if (to == null) {
-				triggers.Add(name);
-				return;
+			if (to != null) {
+				Enter(to, 0);
 			}
-			triggers.Remove(name);
-			Enter(to, 0);
 		}
 
+		/// <summary>A trigger leads to its state at once, so none is left pending to clear.</summary>
 		public void ResetTrigger(string name)
 		{
-			triggers.Remove(name);
 		}
 
 		public void SetBool(string name, bool value)
