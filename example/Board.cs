@@ -53,8 +53,8 @@ namespace Example
 			sb.AppendLine(string.Format("time {0}  fuel {1}  score {2}  aethyrs {3}/3  state {4}  mode {5}",
 				gm.currentTime, gm.fuel, gm.score, gm.aethyrCount, gm.state, GamePrefs.mode()));
 			BoardController b = BoardController.BOARD;
-			sb.AppendLine(string.Format("nixies {0}{1}.{2}{3}  tank {4}{5}", Count(b.nixie[3]), Count(b.nixie[2]), Count(b.nixie[1]), Count(b.nixie[0]),
-				Count(b.fuelTank.counter10.gameObject), Count(b.fuelTank.counter1.gameObject)));
+			sb.AppendLine(string.Format("nixies {0}{1}.{2}{3}  tank {4}{5}{6}", Count(b.nixie[3]), Count(b.nixie[2]), Count(b.nixie[1]), Count(b.nixie[0]),
+				Count(b.fuelTank.counter10.gameObject), Count(b.fuelTank.counter1.gameObject), b.ttOverlay.activeSelf ? "  time overlay" : string.Empty));
 		}
 
 		/// <summary>The digit a nixie or counter animator is set to show.</summary>

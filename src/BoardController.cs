@@ -832,11 +832,32 @@ public class BoardController : MonoBehaviour
     public void OnRestartFromPaused()
     {
         // Stops every board coroutine, including any running move or time select, before the level
-        // is reset. The tints those coroutines leave behind are cleared by hand below.
+        // is reset. The tints those coroutines leave behind are cleared by hand below, and a stopped
+        // time select's overlay, frozen animations, stopped particles and repeating arrows here.
         StopAllCoroutines();
         pausePanel.SetActive(false);
         Time.timeScale = 1f;
         paused = false;
+
+        if (state == BoardState.TIME_SELECT || state == BoardState.TRANSITION)
+        {
+            ttOverlay.SetActive(false);
+            leftButton.repeatable = false;
+            rightButton.repeatable = false;
+            foreach (var a in GetComponentsInChildren<Animator>())
+            {
+                if (a.gameObject == Otis.otis.Piece)
+                {
+                    continue;
+                }
+                a.speed = 1;
+            }
+
+            foreach (var ps in GetComponentsInChildren<ParticleSystem>())
+            {
+                ps.Play();
+            }
+        }
 
         GM.level.ReleaseGameObjects();
         foreach (var r in GetComponentsInChildren<Renderer>())

@@ -55,7 +55,7 @@ public class FuelTankController : MonoBehaviour {
 		lowVolEmission = new ParticleSystem.MinMaxCurve();
 		// The limit is fuel/99: fuel 99 gives 1 and a 6 second lifetime, fuel 0 gives 0 and 3
 		// seconds.
-		lowVolEmission.constant = fuel/99f;
+		lowVolEmission.constant = current/99f;
 		ParticleSystem.LimitVelocityOverLifetimeModule lifetime = ps.limitVelocityOverLifetime;
 		ParticleSystem.MainModule main = ps.main;
 		main.startLifetime = lowVolEmission.constant * 3.0f + 3.0f;

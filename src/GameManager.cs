@@ -186,6 +186,10 @@ public class GameManager : MonoBehaviour {
         }
 
         LevelData data = SaveData.data.dataFor(level);
+        // A run that beats the best count starts the fuel record afresh.
+        if (aethyrCount > data.maxAethyrs) {
+            data.minFuel = usedFuel;
+        }
         data.maxAethyrs = Mathf.Max(data.maxAethyrs, aethyrCount);
 
         // The fuel record and the fuel penalty apply only when this run ties or beats the stored

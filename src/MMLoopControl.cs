@@ -167,8 +167,8 @@ public class MMLoopControl : MonoBehaviour {
 		float fadeTime = 0f;
 		// Fades alpha toward zero over 0.5 seconds, e.g. at 0.25 seconds alpha is half the start.
 		while (fadeTime < 0.5f) {
-			float percent = fadeTime / 0.5f;
 			fadeTime += Time.deltaTime;
+			float percent = fadeTime / 0.5f;
 			Color color = Color.Lerp(fromColor, toColor, percent);
 			img.color = color;
 			yield return null;

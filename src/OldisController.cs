@@ -75,15 +75,15 @@ public class OldisController : MonoBehaviour {
 					transform.localPosition = Vector2.Lerp (start, end, st.normalizedTime);
 				} else if (st.fullPathHash == WALK_DOWN || st.fullPathHash == PUSH_DOWN) {
 					Vector2 start = startPos;
-					start.y -= gridSize*st.normalizedTime;
+					start.y -= gridSize*Mathf.Clamp01(st.normalizedTime);
 					transform.localPosition = start;
 				} else if (st.fullPathHash == WALK_RIGHT || st.fullPathHash == PUSH_RIGHT) {
 					Vector2 start = startPos;
-					start.x += gridSize*st.normalizedTime;
+					start.x += gridSize*Mathf.Clamp01(st.normalizedTime);
 					transform.localPosition = start;
 				} else if (st.fullPathHash == WALK_UP || st.fullPathHash == PUSH_UP) {
 					Vector2 start = startPos;
-					start.y += gridSize*st.normalizedTime;
+					start.y += gridSize*Mathf.Clamp01(st.normalizedTime);
 					transform.localPosition = start;
 				}
 		}

@@ -47,23 +47,23 @@ public class OtisPieceControl : MonoBehaviour {
 				transform.localPosition = Vector2.Lerp(start,end,i.normalizedTime);
 			} else if (i.fullPathHash == WALK_DOWN || i.fullPathHash == PUSH_DOWN) {
 				Vector2 sPos = startPos;
-				sPos.y = sPos.y - gridSize * i.normalizedTime;
+				sPos.y = sPos.y - gridSize * Mathf.Clamp01(i.normalizedTime);
 				transform.localPosition = sPos;
 				SpriteRenderer sprite = GetComponent<SpriteRenderer>();
 				// The row switches halfway through. With Location.y 4, time 0.25 gives 3.25, which
 				// rounds to 3 (order +30). Past 0.5 it rounds to 4.
-				sprite.sortingOrder = sortOrd + Mathf.RoundToInt(Otis.otis.Location.y - (1 - i.normalizedTime)) * 10;
+				sprite.sortingOrder = sortOrd + Mathf.RoundToInt(Otis.otis.Location.y - (1 - Mathf.Clamp01(i.normalizedTime))) * 10;
 			} else if (i.fullPathHash == WALK_RIGHT || i.fullPathHash == PUSH_RIGHT) {
 				Vector2 sPos = startPos;
-				sPos.x = sPos.x + gridSize * i.normalizedTime;
+				sPos.x = sPos.x + gridSize * Mathf.Clamp01(i.normalizedTime);
 				transform.localPosition = sPos;
 			} else if (i.fullPathHash == WALK_UP || i.fullPathHash == PUSH_UP) {
 				Vector2 sPos = startPos;
-				sPos.y = sPos.y + gridSize * i.normalizedTime;
+				sPos.y = sPos.y + gridSize * Mathf.Clamp01(i.normalizedTime);
 				transform.localPosition = sPos;
 				SpriteRenderer sprite = GetComponent<SpriteRenderer>();
 				// Mirror of the downward case: the row goes from y+1 to y at the halfway point.
-				sprite.sortingOrder = sortOrd + Mathf.RoundToInt(Otis.otis.Location.y + (1 - i.normalizedTime)) * 10;
+				sprite.sortingOrder = sortOrd + Mathf.RoundToInt(Otis.otis.Location.y + (1 - Mathf.Clamp01(i.normalizedTime))) * 10;
 			}
 			
 		}

@@ -100,7 +100,7 @@ public class SceneController : MonoBehaviour
         while (fadeTime < FADE_TIME)
         {
             float percent = fadeTime / FADE_TIME;
-            fadeTime += Time.realtimeSinceStartup - beginFade;
+            fadeTime = Time.realtimeSinceStartup - beginFade;
             // Once the time is used up, the end alpha is set exactly, so the overlay finishes
             // fully clear or fully opaque.
             value = (fadeTime < FADE_TIME) ? Mathf.Lerp(lerpFrom, lerpTo, percent) : lerpTo;

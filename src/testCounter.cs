@@ -14,7 +14,7 @@ public class testCounter : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (Input.GetKey ("down")) {
+		if (Input.GetKeyDown ("down")) {
 			reverse = !reverse;
 			anim.SetBool("Reverse",reverse);
 		}

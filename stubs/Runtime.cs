@@ -61,6 +61,7 @@ namespace UnityEngine
 		static bool down, held, up;
 		static GameObject pressTarget, releaseTarget;
 		static readonly Dictionary<string, bool> keys = new Dictionary<string, bool>();
+		static readonly HashSet<string> keysDown = new HashSet<string>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition;
@@ -81,6 +82,9 @@ namespace UnityEngine
 			return keys.TryGetValue(name, out v) && v;
 		}
 
+		/// <summary>True only in the frame the key went down.</summary>
+		public static bool GetKeyDown(string name) { return keysDown.Contains(name); }
+
 		public static float GetAxis(string name)
 		{
 			float v;
@@ -92,6 +96,7 @@ namespace UnityEngine
 			down = held = up = false;
 			pressTarget = releaseTarget = null;
 			keys.Clear();
+			keysDown.Clear();
 			axes.Clear();
 			mousePosition = Vector3.zero;
 			deviceOrientation = DeviceOrientation.Portrait;
@@ -118,7 +123,13 @@ namespace UnityEngine
 			pressTarget = null;
 		}
 
-		public static void HostKey(string name, bool value) { keys[name] = value; }
+		public static void HostKey(string name, bool value)
+		{
+			if (value && !GetKey(name)) {
+				keysDown.Add(name);
+			}
+			keys[name] = value;
+		}
 
 		public static void HostAxis(string name, float value) { axes[name] = value; }
 
@@ -144,6 +155,7 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			down = false;
+			keysDown.Clear();
 			if (up) {
 				up = false;
 				releaseTarget = null;

@@ -248,6 +248,7 @@ namespace Tests
 			Move(h, "ForwardButton");
 			Assert.Equal(0, gm.fuel);
 			Assert.Equal(GameState.WON, gm.state);
+			Assert.Equal(1, SaveData.data.dataFor(gm.level).minFuel);
 			Assert.Contains("WinScreen(Clone)", h.Do("wait 1.5"));
 		}
 
@@ -304,6 +305,14 @@ namespace Tests
 			h.Do("click ConfirmBox");
 			Assert.DoesNotContain("PausePanel", h.Do("wait 0.5"));
 			Assert.Equal(5f, Otis.otis.animationSpeed);
+			h.Do("click TimeButton");
+			Assert.Contains("time overlay", h.Do("wait 1.5"));
+			h.Do("click Board");
+			h.Do("click RestartButton");
+			h.Do("wait 0.2");
+			h.Do("click ConfirmBox");
+			Assert.DoesNotContain("time overlay", h.Do("wait 1.5"));
+			Assert.False(BoardController.BOARD.leftButton.repeatable || BoardController.BOARD.rightButton.repeatable);
 			h.Do("click Board");
 			h.Do("click HomeButton");
 			h.Do("wait 0.2");
