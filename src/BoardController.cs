@@ -620,9 +620,8 @@ public class BoardController : MonoBehaviour
         int lastTime = GM.currentTime;
         while (state == BoardState.TIME_SELECT)
         {
-            // clock is already an int, so this rounding changes nothing. The jump button is
-            // enabled only when a different time is chosen.
-            int toTime = Mathf.RoundToInt(clock);
+            // The jump button is enabled only when a different time is chosen.
+            int toTime = clock;
             timeButton.Enabled = toTime != GM.currentTime;
             if (lastTime != toTime)
             {
@@ -636,7 +635,7 @@ public class BoardController : MonoBehaviour
             {
                 // Random.Range on ints excludes the max, so this gives 0..18 as fake hundredths to
                 // make the nixies flicker.
-                ending = Mathf.RoundToInt(Random.Range(0, 19));
+                ending = Random.Range(0, 19);
                 t = 0;
                 wait = Random.Range(0.1f, 0.55f);
             }
@@ -668,7 +667,7 @@ public class BoardController : MonoBehaviour
 
         // The travel direction is read before timeTravel, because that call may change
         // currentTime.
-        int s = Mathf.RoundToInt(clock);
+        int s = clock;
         // time traveling.
         bool backInTime = s < GM.currentTime;
 
@@ -732,7 +731,7 @@ public class BoardController : MonoBehaviour
 
         if (state == BoardState.TIME_SELECT)
         {
-            int s = Mathf.RoundToInt(clock);
+            int s = clock;
 
             // only set the level state when the clock is changing.
             if (s == GM.currentTime)

@@ -152,8 +152,8 @@ public class Otis : EntityObject
         
         // Set states
         states[t0].direction = direction;
-        states[t0].x = (byte)x;
-        states[t0].y = (byte)y;
+        states[t0].x = x;
+        states[t0].y = y;
         states[t0].moveState = MoveState.Idle;
 
         // Reset animation speed
@@ -754,7 +754,7 @@ public class Otis : EntityObject
                 // Check if there is an oldis here
                 if (loc.Equals(wrapper.stateAt(time).Location))
                 {
-                    deathLocation = (XY)wrapper.stateAt(time).Location;
+                    deathLocation = wrapper.stateAt(time).Location;
                     return GameState.DIED_MERGE;
                 }
             }

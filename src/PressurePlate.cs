@@ -18,7 +18,7 @@ public class PressurePlate : EntityObject
             XY spot = Location;
 
             // First check if Otis is here
-            if (Otis.otis && Otis.otis.anyOtisAt( (int)this.x, (int)this.y))
+            if (Otis.otis && Otis.otis.anyOtisAt(x, y))
             {
                 return true;
             }

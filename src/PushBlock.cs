@@ -39,7 +39,7 @@ public class PushBlock : PushableObject
         if (!lastLoc.Equals(newLoc))
         {
             Piece.GetComponent<PushableControl>().BeginMoving(lastLoc, newLoc);
-            int whichSound = (int)Random.Range(1, 4);
+            int whichSound = Random.Range(1, 4);
             PlaySoundClip("push"+whichSound, 0);
         }
     }

@@ -108,7 +108,7 @@ public class StageScroller : MonoBehaviour {
         scrollRect = GetComponent<ScrollRectNested>();
 
         Vector2 buttonSize = levelButtonPrefab.GetComponent<RectTransform>().sizeDelta;
-        RectTransform parent = (RectTransform)scrollRect.content.gameObject.transform;
+        RectTransform parent = scrollRect.content;
 
         // Destroy is deferred to the end of the frame, so old children still count until then.
         for (int i = 0; i < parent.childCount; i++) {
