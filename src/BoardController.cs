@@ -296,7 +296,7 @@ public class BoardController : MonoBehaviour
             {
                 if (nextMove < 0)
                 {
-                    nextMove = 103;
+                    nextMove = GameManager.MOVE_FORWARD;
                 }
 
                 if (Otis.otis && Otis.otis.Piece)
@@ -506,17 +506,17 @@ public class BoardController : MonoBehaviour
         if (leftButton.Pressed)
         {
             leftButton.Select();
-            nextMove = 101;
+            nextMove = GameManager.MOVE_LEFT;
         }
         else if (rightButton.Pressed)
         {
             rightButton.Select();
-            nextMove = 102;
+            nextMove = GameManager.MOVE_RIGHT;
         }
         else if (forwardButton.Pressed)
         {
             forwardButton.Select();
-            nextMove = 103;
+            nextMove = GameManager.MOVE_FORWARD;
         }
         else if (timeButton.Pressed)
         {
@@ -657,7 +657,7 @@ public class BoardController : MonoBehaviour
 
         if (mode == GameMode.ARGONAUT)
         {
-            nextMove = 103;
+            nextMove = GameManager.MOVE_FORWARD;
             forwardButton.Select();
         }
         else
@@ -768,7 +768,7 @@ public class BoardController : MonoBehaviour
         }
         else if (state == BoardState.IDLE || mode == GameMode.ARGONAUT)
         {
-            nextMove = 101;
+            nextMove = GameManager.MOVE_LEFT;
         }
     }
 
@@ -794,7 +794,7 @@ public class BoardController : MonoBehaviour
         }
         else if (state == BoardState.IDLE || mode == GameMode.ARGONAUT)
         {
-            nextMove = 102;
+            nextMove = GameManager.MOVE_RIGHT;
         }
     }
 
@@ -807,7 +807,7 @@ public class BoardController : MonoBehaviour
 
         if (state == BoardState.IDLE || mode == GameMode.ARGONAUT)
         {
-            nextMove = 103;
+            nextMove = GameManager.MOVE_FORWARD;
         }
     }
 
@@ -947,7 +947,7 @@ public class BoardController : MonoBehaviour
         mode = GamePrefs.mode();
         if (mode == GameMode.ARGONAUT)
         {
-            nextMove = 103;
+            nextMove = GameManager.MOVE_FORWARD;
             forwardButton.Select();
         }
         else

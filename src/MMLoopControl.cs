@@ -129,28 +129,28 @@ public class MMLoopControl : MonoBehaviour {
 
 		anim.SetTrigger ("Play");
 		// scene is read later by OnLoadScene and OnLoopEnd.
-		scene = 1;
+		scene = (int)SceneController.SCENES.GAME_SCENE;
 	}
 
 	
 	public void OnLevel() {
 		GetComponent<SoundPlayer>().QueueAndPlayNow("button");
 		loop = false;
-		scene = 3;
+		scene = (int)SceneController.SCENES.LEVELS_SCENE;
 		StartCoroutine (runMenuClick ());
 	}
 
 	public void OnOptions() {
 		GetComponent<SoundPlayer>().QueueAndPlayNow("button");
 		loop = false;
-		scene = 2;
+		scene = (int)SceneController.SCENES.OPTIONS_SCENE;
 		StartCoroutine (runMenuClick ());
 	}
 
 	public void OnAbout() {
 		GetComponent<SoundPlayer>().QueueAndPlayNow("button");
 		loop = false;
-		scene = 4;
+		scene = (int)SceneController.SCENES.ABOUT_SCENE;
 		StartCoroutine (runMenuClick ());
 	}
 

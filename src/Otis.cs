@@ -157,7 +157,7 @@ public class Otis : EntityObject
         states[t0].moveState = MoveState.Idle;
 
         // Reset animation speed
-        animationSpeed = (GamePrefs.mode() == GameMode.FAST) ? 5 : 1;
+        animationSpeed = (GamePrefs.mode() == GameMode.FAST) ? FAST_MODE_SPEED : 1;
         animating = false;
         animation = string.Empty;
 

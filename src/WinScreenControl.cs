@@ -34,21 +34,21 @@ public class WinScreenControl : MonoBehaviour
         gm = GameManager.Timecrunch;
 
         ld = SaveData.data.dataFor(gm.level);
-        int wb;
+        int winBonus;
 
         // Win bonus is 100000 for Argonaut with all three aethyr, which also shows the coin. FAST
         // mode gets 20000 and every other case 50000.
         if (GamePrefs.mode() == GameMode.ARGONAUT && gm.aethyrCount == 3)
         {
             otisCoin.gameObject.SetActive(true);
-            wb = 100000;
+            winBonus = GameManager.ARGO_BONUS;
         }
         else
         {
             if (GamePrefs.mode() == GameMode.FAST)
-                wb = 20000;
+                winBonus = GameManager.FAST_WIN_BONUS;
             else
-                wb = 50000;
+                winBonus = GameManager.WIN_BONUS;
         }
 
         // stop the crash sound
@@ -65,7 +65,7 @@ public class WinScreenControl : MonoBehaviour
         // Fuel cost shows as usedFuel times 100 with a minus sign, e.g. 12 gives -1200. Argument
         // {5} is the red colour code.
         text1 = string.Format("{0}\n{1}\n{2}\n<color=#{5}>-{3}</color>\n{4}\n",
-                    gm.score, wb, gm.collectBonus, (gm.usedFuel * 100), gm.total, red);
+                    gm.score, winBonus, gm.collectBonus, (gm.usedFuel * GameManager.FUEL_COST_EACH), gm.total, red);
 
         string green = ColorUtility.ToHtmlStringRGB(goodColor);
         labelHs = label1 + "<color=#"+ green + ">High Score:</color>";
