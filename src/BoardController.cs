@@ -190,11 +190,10 @@ public class BoardController : MonoBehaviour
         Color toColor = (on ? TT_FADE_COLOR : Color.white);
         if (!on)
         {
-            Color temp = fromColor;
-            self.material.color = temp;
+            self.material.color = fromColor;
             foreach (Material m in mats)
             {
-                m.color = temp;
+                m.color = fromColor;
             }
         }
 

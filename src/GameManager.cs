@@ -557,8 +557,6 @@ public class GameManager : MonoBehaviour {
                     if (previousClip != mmSong) {
                         Resources.UnloadAsset(previousClip);
                     }
-
-                    previousClip = null;
                 }
 
                 break;

@@ -137,18 +137,17 @@ public class OptionsController : MonoBehaviour
     {
         if(Input.GetMouseButtonDown(0))
         {
-            var rtMode = modeControl;
-            bool isInside = RectTransformUtility.RectangleContainsScreenPoint(rtMode, Input.mousePosition);         
+            bool isInside = RectTransformUtility.RectangleContainsScreenPoint(modeControl, Input.mousePosition);         
             if (isInside)
             {
                 Vector2 localCursor;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle (rtMode, Input.mousePosition, null, out localCursor);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle (modeControl, Input.mousePosition, null, out localCursor);
 
                 // The control is split into thirds. The left third is mode 1, the right third is
                 // mode 2, and the middle is 0. For example, with width 300, x below -50 picks 1.
-                if(localCursor.x < -rtMode.rect.width / 6)
+                if(localCursor.x < -modeControl.rect.width / 6)
                     mode = 1;
-                else if(localCursor.x > rtMode.rect.width / 6)
+                else if(localCursor.x > modeControl.rect.width / 6)
                     mode = 2;
                 else
                     mode = 0;

@@ -20,7 +20,6 @@ public class PushableControl : MonoBehaviour {
 		Vector2 start = BoardController.BOARD.LogicalToGamePosition(from) - offset;
 		Vector2 end = BoardController.BOARD.LogicalToGamePosition(to) - offset;
 		
-		bool settle = false;
 		if (from.y != to.y) {
 			// A vertical move takes the destination row's sorting order from its first frame.
 			int z = to.y * 10;
@@ -31,9 +30,6 @@ public class PushableControl : MonoBehaviour {
 		while(Otis.otis.IsAnimating) {
 			float fin = Mathf.Clamp(Otis.otis.AnimationNormalTime / finishTime, 0 , 1);
 			transform.localPosition = Vector2.Lerp(start, end, fin);
-			if (!settle && fin == 1.0f) {
-				settle = true;
-			}
 			yield return null;
 		}
 		updateZIndex(to.y * 10);

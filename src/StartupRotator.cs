@@ -18,8 +18,7 @@ public class StartupRotator : MonoBehaviour {
             GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.75f);
             // Children start inactive and are shown only when a flip is needed.
             for (int i=0; i<transform.childCount; i++) {
-                Transform main = transform.GetChild(i).gameObject.transform;
-                main.gameObject.SetActive(true);
+                transform.GetChild(i).gameObject.SetActive(true);
             }
         }
         else {

@@ -100,8 +100,6 @@ public class Tesla : PushableObject {
             return;
         }
 
-        XY pos = Location;
-
         if (!IsFloating) {  // Grounded
             maybeFloat();
         }
