@@ -576,23 +576,37 @@ public class BoardController : MonoBehaviour
         scoreCtrl.score = GM.score;
     }
 
-    IEnumerator runTimeSelect()
+    /// <summary>
+    /// Freezes every board animation except the player piece, and stops the particles, during time
+    /// select; unfreezing sets the animators back to speed 1 and plays the particles again.
+    /// </summary>
+    void freezeBoard(bool frozen)
     {
-        // Freezes every board animation except the player piece during time select; the same skip
-        // is used when they are restarted below.
         foreach (var a in GetComponentsInChildren<Animator>())
         {
             if (a.gameObject == Otis.otis.Piece)
             {
                 continue;
             }
-            a.speed = 0;
+            a.speed = frozen ? 0 : 1;
         }
 
         foreach (var ps in GetComponentsInChildren<ParticleSystem>())
         {
-            ps.Stop();
+            if (frozen)
+            {
+                ps.Stop();
+            }
+            else
+            {
+                ps.Play();
+            }
         }
+    }
+
+    IEnumerator runTimeSelect()
+    {
+        freezeBoard(true);
 
         yield return Otis.otis.WaitForTTOut();
 
@@ -680,19 +694,7 @@ public class BoardController : MonoBehaviour
         ttOverlay.SetActive(false);
         yield return Otis.otis.WaitForTTBack();
 
-        foreach (var a in GetComponentsInChildren<Animator>())
-        {
-            if (a.gameObject == Otis.otis.Piece)
-            {
-                continue;
-            }
-            a.speed = 1;
-        }
-
-        foreach (var ps in GetComponentsInChildren<ParticleSystem>())
-        {
-            ps.Play();
-        }
+        freezeBoard(false);
 
         GetComponent<Renderer>().material.color = Color.white;
 
@@ -842,19 +844,7 @@ public class BoardController : MonoBehaviour
             ttOverlay.SetActive(false);
             leftButton.repeatable = false;
             rightButton.repeatable = false;
-            foreach (var a in GetComponentsInChildren<Animator>())
-            {
-                if (a.gameObject == Otis.otis.Piece)
-                {
-                    continue;
-                }
-                a.speed = 1;
-            }
-
-            foreach (var ps in GetComponentsInChildren<ParticleSystem>())
-            {
-                ps.Play();
-            }
+            freezeBoard(false);
         }
 
         GM.level.ReleaseGameObjects();
